@@ -1,0 +1,198 @@
+using System;
+using System.Text;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Diagnostics;
+
+namespace TALMETRA.Communication
+{
+    public class TcpAccessLayer : ICommunication
+    {
+        Socket _tcpSocket = null;
+
+        IPAddress _remoteIPAddress = null;
+        int _remotePort = 0;
+        int _listenPort = 0;
+
+        int _readAfterWriteTimeout = 1000;
+        int _socketSendReceiveTimeout = 5000;
+
+
+        //client
+        public TcpAccessLayer(IPAddress remoteAddress, int remotePort)
+        {
+            _remoteIPAddress = remoteAddress;
+            _remotePort = remotePort;
+        }
+
+        //server
+        public TcpAccessLayer(int listenPort)
+        {
+            _listenPort = listenPort;
+        }
+
+        public void SetReadTimeout(int newReadTimeout)
+        {
+            _readAfterWriteTimeout = newReadTimeout;
+        }
+
+        public bool Connect()
+        {
+            try
+            {
+                if (_tcpSocket == null || !_tcpSocket.Connected)
+                {
+                    _tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                    _tcpSocket.ReceiveBufferSize = 2048;
+                    _tcpSocket.SendBufferSize = 2048;
+                    _tcpSocket.ReceiveTimeout = _socketSendReceiveTimeout; // 5 seconds receive
+                    _tcpSocket.SendTimeout = _socketSendReceiveTimeout;
+                    _tcpSocket.Connect(_remoteIPAddress, _remotePort);
+                }
+                    return _tcpSocket.Connected;
+            }
+            catch (Exception)
+            {
+                throw new Exception("MSG_ERR_SocketException");
+            }
+        }
+
+        // Listen: TCP Server
+        public bool Listen(string DeviceSerialNr, string Password, int ListenTimeout)
+        {
+            Disconnect();
+            _tcpSocket = null;
+            TimeSpan ts = new TimeSpan(0, 0, 0, ListenTimeout, 0);
+            TcpListener server = null;
+            try
+            {
+                server = new TcpListener(IPAddress.Any, _listenPort);
+                server.Start();
+
+                Stopwatch sw = new Stopwatch();
+                sw.Start();
+                // Enter the listening loop.
+                while (sw.Elapsed < ts)
+                {
+                        // Accept a pending request.
+                        if (server.Pending())
+                        {
+
+                            Socket AcceptSocket = server.AcceptSocket();
+                            AcceptSocket.ReceiveTimeout = 15000;
+                            Byte[] bytes = new Byte[2048];
+                            int i = 0;
+
+                            // Receive the data sent by the client.
+                            try
+                            {
+                                i = AcceptSocket.Receive(bytes);
+                            }
+                            catch
+                            {
+                            }
+                            if (i > 0)
+                            {
+                                // Translate data bytes to a UTF-8 string.
+                                String data = System.Text.Encoding.UTF8.GetString(bytes);
+                                if (data.Contains("\"serialNumber\":\"" + DeviceSerialNr + "\""))
+                                {
+                                    _tcpSocket = AcceptSocket;
+                                    break;
+                                }
+                                else
+                                {
+                                    AcceptSocket.Close();
+                                    AcceptSocket = null;
+                                }                                
+                            }
+                            else
+                            {
+                                AcceptSocket.Close();
+                                AcceptSocket = null;
+                            }
+                        }
+                        Thread.Sleep(1);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("SocketException: {0}", e);
+            }
+            finally
+            {
+                // Stop listening for new clients.
+                if (server != null)
+                {
+                    server.Stop();
+                }
+            }
+            return _tcpSocket != null;
+        }
+
+        public bool Disconnect()
+        {
+            try
+            {
+                if (_tcpSocket != null && _tcpSocket.Connected)
+                {
+                    _tcpSocket.Shutdown(SocketShutdown.Both);
+                    _tcpSocket.Close();
+                }
+            }
+            catch (Exception)
+            {
+            }
+            _tcpSocket = null;
+            return true;
+        }
+
+        public byte[] SendRequest(byte[] requestPackage, int readTimeout = -1)
+        {
+            try
+            {
+                if (IsConnected())
+                {
+                    _tcpSocket.Send(requestPackage, 0, requestPackage.Length, SocketFlags.None);
+
+                    if (readTimeout == -1)
+                    { System.Threading.Thread.Sleep(_readAfterWriteTimeout); }
+                    else
+                    { System.Threading.Thread.Sleep(readTimeout); }
+
+                    if (IsConnected())
+                    {
+                        byte[] buffer = new byte[2048];
+
+                        int noOfBytes = _tcpSocket.Receive(buffer);
+
+                        byte[] replyBytes = new byte[noOfBytes];
+                        Buffer.BlockCopy(buffer, 0, replyBytes, 0, noOfBytes);
+
+                        return replyBytes;
+                    }
+                    else
+                    {
+                        throw new OperationCanceledException("MSG_ERR_ConnectionLost");
+                    }
+                }
+                else
+                {
+                    throw new OperationCanceledException("MSG_ERR_ConnectionLost");
+                }
+            }
+            catch (Exception)
+            {
+                throw new Exception("MSG_ERR_SocketException");
+            }
+        }
+
+        public bool IsConnected()
+        {
+            if (_tcpSocket != null)
+            { return _tcpSocket.Connected; }
+            return false;
+        }
+    }
+}
