@@ -111,5 +111,26 @@ namespace LORBETIA.Protocol
                 _OrderNumber = _OrderNumber.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
             }
         }
+
+        public override byte[] GetPackageDataBytes()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool HasAnyChanges()
+        {
+            throw new NotImplementedException();
+        }
+
+        // WRITE
+        public override byte[] GetSerialWriteCommandBytes()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override byte[] GetTcpWriteCommandBytes()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -161,5 +161,26 @@ namespace LORBETIA.Protocol
                 _BuildDateTime = null;
             }
         }
+
+        public override byte[] GetPackageDataBytes()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool HasAnyChanges()
+        {
+            throw new NotImplementedException();
+        }
+
+        // WRITE
+        public override byte[] GetSerialWriteCommandBytes()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override byte[] GetTcpWriteCommandBytes()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -172,5 +172,10 @@ namespace LORBETIA.Protocol
             __packageBytes.AddRange(Crc16.ComputeChecksumBytes(__packageBytes));
             return __packageBytes.ToArray();
         }
+
+        public override byte[] GetTcpWriteCommandBytes()
+        {
+            throw new NotImplementedException();
+        }
     }
 }
