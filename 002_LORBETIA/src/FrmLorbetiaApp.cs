@@ -1,0 +1,8 @@
+using DevExpress.XtraEditors;
+
+namespace LORBETIA
+{
+    public class FrmLorbetiaApp : XtraForm
+    {
+    }
+}
