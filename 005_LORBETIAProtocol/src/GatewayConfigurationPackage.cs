@@ -118,22 +118,21 @@ namespace LORBETIA.Protocol
         }
 
         /// <summary>
-        /// Parsed in text order, first octet at index 0, which is the reverse of the order used
-        /// when reading from the device.
+        /// Held in the device's order, as read: the text's first octet goes last.
         /// </summary>
         public void SetServerModeAllowedIp1(string newServerModeAllowedIp1)
         {
-            this._NewServerModeAllowedIp1 = GetIpAddressStringBytes(newServerModeAllowedIp1);
+            this._NewServerModeAllowedIp1 = GetIpAddressStringBytes(newServerModeAllowedIp1).Reverse().ToArray();
         }
 
         public void SetServerModeAllowedIp2(string newServerModeAllowedIp2)
         {
-            this._NewServerModeAllowedIp2 = GetIpAddressStringBytes(newServerModeAllowedIp2);
+            this._NewServerModeAllowedIp2 = GetIpAddressStringBytes(newServerModeAllowedIp2).Reverse().ToArray();
         }
 
         public void SetServerModeAllowedIp3(string newServerModeAllowedIp3)
         {
-            this._NewServerModeAllowedIp3 = GetIpAddressStringBytes(newServerModeAllowedIp3);
+            this._NewServerModeAllowedIp3 = GetIpAddressStringBytes(newServerModeAllowedIp3).Reverse().ToArray();
         }
 
         public GatewayConfigurationPackage()
@@ -275,7 +274,8 @@ namespace LORBETIA.Protocol
         }
 
         /// <summary>
-        /// Produces 40 bytes: seven 4-byte settings in read order, then three reversed addresses.
+        /// Produces 40 bytes: seven 4-byte settings in read order, then the three addresses in the
+        /// device's order, as read.
         /// </summary>
         public override byte[] GetPackageDataBytes()
         {
@@ -295,12 +295,11 @@ namespace LORBETIA.Protocol
 
             DataBytes.AddRange(BitConverter.GetBytes(this._NewServerModeIpRestriction));
 
-            // Reversed so that a string-parsed address in text order goes out first-octet-first.
-            DataBytes.AddRange(new byte[] { this._NewServerModeAllowedIp1[3], this._NewServerModeAllowedIp1[2], this._NewServerModeAllowedIp1[1], this._NewServerModeAllowedIp1[0] });
+            DataBytes.AddRange(this._NewServerModeAllowedIp1);
 
-            DataBytes.AddRange(new byte[] { this._NewServerModeAllowedIp2[3], this._NewServerModeAllowedIp2[2], this._NewServerModeAllowedIp2[1], this._NewServerModeAllowedIp2[0] });
+            DataBytes.AddRange(this._NewServerModeAllowedIp2);
 
-            DataBytes.AddRange(new byte[] { this._NewServerModeAllowedIp3[3], this._NewServerModeAllowedIp3[2], this._NewServerModeAllowedIp3[1], this._NewServerModeAllowedIp3[0] });
+            DataBytes.AddRange(this._NewServerModeAllowedIp3);
 
             return DataBytes.ToArray();
         }
