@@ -31,6 +31,7 @@ for i in $(seq 50); do
     (exec 3<>"/dev/tcp/127.0.0.1/$TALMETRA_SERIAL_PORT") 2>/dev/null && break
     sleep 0.2
 done
+kill -0 "${pids[0]}"
 # A pty ends when the program closes it, so each line is made anew for the next opening.
 for line in "lorbetia-usb $LORBETIA_USB_PORT" "talmetra-serial $TALMETRA_SERIAL_PORT"; do
     set -- $line

@@ -44,7 +44,10 @@ namespace TALMETRA.Communication
                 if (_tcpSocket == null || !_tcpSocket.Connected)
                 {
                     _tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                    _tcpSocket.ReceiveBufferSize = 2048;
+                    // Mono halves the size it asks Linux for, and Linux keeps part of it for its
+                    // own bookkeeping, so a 2048-byte buffer let only about 400 bytes of a reply in
+                    // before the one Receive. Receive still reads at most 2048 bytes.
+                    _tcpSocket.ReceiveBufferSize = 4096;
                     _tcpSocket.SendBufferSize = 2048;
                     _tcpSocket.ReceiveTimeout = _socketSendReceiveTimeout; // 5 seconds receive
                     _tcpSocket.SendTimeout = _socketSendReceiveTimeout;

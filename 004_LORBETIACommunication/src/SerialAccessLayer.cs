@@ -7,9 +7,9 @@ namespace LORBETIA.Communication
 {
     /// <summary>
     /// Serial implementation of ICommunication: 115200 baud, 8N1, RTS and DTR raised, fixed wait
-    /// between write and read.
+    /// between write and read. It is a TALMETRA device's serial link too.
     /// </summary>
-    public class SerialAccessLayer : ICommunication
+    public class SerialAccessLayer : ICommunication, TALMETRA.Communication.ICommunication
     {
         private SerialPort _serialPort = null;
         private string _comPort = "";
@@ -112,6 +112,23 @@ namespace LORBETIA.Communication
                 // This also wraps the connection-lost exceptions above, so callers only ever see
                 // this generic key.
                 throw new Exception("MSG_ERR_SerialPortException");
+            }
+        }
+
+        /// <summary>
+        /// TALMETRA's form: a readTimeout other than -1 replaces the wait for this call only.
+        /// </summary>
+        byte[] TALMETRA.Communication.ICommunication.SendRequest(byte[] requestPackage, int readTimeout)
+        {
+            int defaultReadTimeout = _readTimeout;
+            _readTimeout = readTimeout == -1 ? _readTimeout : readTimeout;
+            try
+            {
+                return SendRequest(requestPackage);
+            }
+            finally
+            {
+                _readTimeout = defaultReadTimeout;
             }
         }
 
