@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace LORBETIA.Tests
@@ -50,6 +51,45 @@ namespace LORBETIA.Tests
             {
                 var ex = Assert.Throws<ArgumentException>(() => window.ReadDevice());
                 Assert.Equal("Response Error! 13 - HTTP/1.1 401 Unauthorized", ex.Message);
+                window.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void LogQueryIsWrittenAndItsRecordsShownDecoded()
+        {
+            using (var window = TcpWindow("admin"))
+            {
+                window.ReadDevice();
+                window._Query.SelectedIndex = 1;
+                var query = (TALMETRA.Communication.LogQueryData)window._QuerySettings.SelectedObject;
+                query.active = true;
+                query.type = "input";
+                query.slaveAddress = 7;
+                query.numberOfPoints = 2;
+                window.WriteDevice();
+                Assert.True(window._Package._DeviceLogQueryInfo[1].active);
+                Assert.Equal(7, window._Package._DeviceLogQueryInfo[1].slaveAddress);
+
+                window._Package._NewDeviceLogQueryInfo[1].active = false;
+                window.WriteDevice();
+                Assert.Equal(0, window._Package._DeviceLogQueryInfo[1].slaveAddress);
+                Assert.False(window._Package._DeviceLogQueryInfo[1].active);
+
+                window._Query.SelectedIndex = 0;
+                window.ReadLogDates();
+                Assert.Equal(new object[] { "2026-12-01", "2026-12-02" }, window._LogDate.Items.Cast<object>());
+                window._Decoder.SelectedItem = "GetLongValueMod10FromFourByte";
+                window.ReadLogRecords();
+                var stats = window._Package._DeviceLogDateInfo;
+                Assert.Equal(new object[] { 3, 2, 1, "2026-12-01 00:02:00" }, new object[] { stats.recordCount, stats.successCount, stats.timeoutCount, stats.lastRecordTime });
+                Assert.Equal(3, window._Records.Rows.Count);
+                Assert.Equal("00-01-00-02-00-03-00-04", window._Records.Rows[0].Cells[3].Value);
+                Assert.Equal("4000300020001", window._Records.Rows[0].Cells[4].Value);
+                Assert.Equal("timeout", window._Records.Rows[1].Cells[2].Value);
+
+                window._Decoder.SelectedItem = "GetIntValueFromTwoByte";
+                Assert.Equal("4660 22136 0 1", window._Records.Rows[2].Cells[4].Value);
                 window.Disconnect();
             }
         }

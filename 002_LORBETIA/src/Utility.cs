@@ -130,9 +130,9 @@ namespace LORBETIA
 
         public static long GetLongValueMod10FromFourByte(byte[] Buffer, int Index)
         {
-            // The second pair is multiplied by only 10000 even though the first pair already spans
-            // eight digits, so the groups overlap.
-            return GetLongValueMod10FromTwoByte(Buffer, Index) + GetLongValueMod10FromTwoByte(Buffer, Index + 4) * 10000;
+            // The first pair spans eight digits, so the second pair starts above them: words 1, 2,
+            // 3, 4 give 4000300020001.
+            return GetLongValueMod10FromTwoByte(Buffer, Index) + GetLongValueMod10FromTwoByte(Buffer, Index + 4) * 10000 * 10000;
         }
     }
 }
