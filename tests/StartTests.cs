@@ -12,7 +12,7 @@ namespace LORBETIA.Tests
         /// <summary>
         /// What Main does before it opens a window: the settings, then the default language.
         /// </summary>
-        public static void Start()
+        internal static void Start()
         {
             typeof(Program).GetMethod("LoadUserSettings", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             Assert.NotNull(Program.AppUserSettings);
