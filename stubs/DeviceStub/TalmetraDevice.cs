@@ -105,7 +105,6 @@ namespace DeviceStub
             }
 
             string[] parts = path.Trim('/').Split('/');
-            string route = method + " " + parts[0] + (parts.Length > 1 ? "/" + parts[1] : "");
 
             if (path == "/settings" && method == HTTPHeader.METHOD_GET)
             {
@@ -128,7 +127,7 @@ namespace DeviceStub
                 return Ok("");
             }
 
-            if (route.EndsWith(" settings/log") && parts.Length <= 3)
+            if (parts[0] == HTTPHeader.SETTINGS && parts.Length > 1 && parts[1] == HTTPHeader.LOG && parts.Length <= 3)
             {
                 string key = parts.Length == 3 ? parts[2] : "log";
                 if (key != "log" && !IsQuery(key))
