@@ -20,6 +20,7 @@ namespace LORBETIA.Tests
                 Assert.Equal("-73 dBm", window._Rssi.Text);
                 Assert.Equal(4, window._SignalLevel.Value);
                 Assert.Equal("127.0.0.2", window._AllowedIp2.Text);
+                Assert.True(window._SecurityPassword.Parent.Parent.DisplayRectangle.Contains(window._SecurityPassword.Parent.Bounds));
 
                 window._BaudRate.Text = "19200";
                 window._AllowedIp1.Text = "127.0.0.9";

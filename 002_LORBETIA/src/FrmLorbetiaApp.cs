@@ -40,8 +40,7 @@ namespace LORBETIA
         public FrmLorbetiaApp()
         {
             Text = "LORBETIA";
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            Size = new System.Drawing.Size(1100, 760);
 
             var connection = NewTable();
             _Usb = AddRow(connection, "LBL_Usb", new RadioButton { Checked = true });
@@ -92,7 +91,7 @@ namespace LORBETIA
             _ApnUserPassword = AddTextRow(settings, "LBL_ApnUserPassword");
             _SecurityPassword = AddTextRow(settings, "LBL_SecurityPassword");
 
-            var window = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Fill };
+            var window = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true };
             window.Controls.AddRange(new Control[] { connection, buttons, information, settings });
             Controls.Add(window);
             FormClosed += (sender, e) => Disconnect();
