@@ -20,14 +20,19 @@ namespace LORBETIA.Tests
         }
 
         [Fact]
-        public void FreshStartCreatesTheSettingsAndSetLanguageKeepsTurkish()
+        public void FreshStartCreatesTheSettingsAndTurkishPickedInTheSelectionWindowIsKept()
         {
             UserSettingsHelper.RemoveUserSettingsFile();
             Start();
             Assert.Equal("en-US", Program.AppActiveLanguage.GetLanguageCode());
             Assert.Contains("=en-US", File.ReadAllText(Path.Combine(_Folder, "UserSettings.ini")));
 
-            Program.SetLanguage("tr-TR");
+            using (var window = new FrmSelectDeviceType15())
+            {
+                Assert.Equal("en-US", window._Language.SelectedItem);
+                window._Language.SelectedItem = "tr-TR";
+                Assert.StartsWith("Cihaz seçin", window.Text);
+            }
             Assert.Contains("=tr-TR", File.ReadAllText(Path.Combine(_Folder, "UserSettings.ini")));
             Assert.Equal("tr-TR", Program.AppCultureInfo.Name);
             Assert.Equal("Hata", Program.AppActiveLanguage.GetLocalizedString("MSG_Error"));

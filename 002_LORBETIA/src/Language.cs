@@ -76,6 +76,11 @@ namespace LORBETIA
             _Languages = languages;
         }
 
+        public static List<Language> GetLanguages()
+        {
+            return _Languages;
+        }
+
         /// <summary>
         /// The language of the code asked for, else the default one, else any loaded; null only
         /// when none is loaded.
