@@ -42,7 +42,7 @@ sleep 1
 cat <<INFO
 LORBETIA  GPRS 127.0.0.1:$LORBETIA_GPRS_PORT (device password 1234), USB serial port $LORBETIA_USB
 TALMETRA  TCP 127.0.0.1:$TALMETRA_TCP_PORT (password admin), serial port $TALMETRA_SERIAL,
-          calls in to port $TALMETRA_CALL_IN_PORT (serial number TM00004321)
+          calls in to port $TALMETRA_CALL_IN_PORT (serial number TM00004321, password admin)
 Start the program with LD_PRELOAD=$MODEMLINES so that it can open the serial ports.
 INFO
 if [ ${#cmd[@]} -gt 0 ]; then

@@ -94,11 +94,12 @@ namespace LORBETIA.Tests
         }
 
         [Fact]
-        public void ListenTakesTheDeviceThatCallsInWithItsSerialNumber()
+        public void ListenTakesTheDeviceThatCallsInWithItsSerialNumberAndPassword()
         {
             var link = new TALMETRA.Communication.TcpAccessLayer(Stand_in.Port("TALMETRA_CALL_IN_PORT"));
             try
             {
+                Assert.False(link.Listen("TM00004321", "wrong", 2));
                 Assert.True(link.Listen("TM00004321", "admin", 10));
                 var package = new ConfigurationPackage();
                 package.SetReadInfoDataFromBytes(link.SendRequest(package.GetReadInfoCommandBytes("admin", "device")));

@@ -99,7 +99,7 @@ namespace TALMETRA.Communication
                             {
                                 // Translate data bytes to a UTF-8 string.
                                 String data = System.Text.Encoding.UTF8.GetString(bytes);
-                                if (data.Contains("\"serialNumber\":\"" + DeviceSerialNr + "\""))
+                                if (data.Contains("\"serialNumber\":\"" + DeviceSerialNr + "\"") && data.Contains("\"password\":\"" + Password + "\""))
                                 {
                                     _tcpSocket = AcceptSocket;
                                     break;

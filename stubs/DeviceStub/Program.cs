@@ -77,8 +77,8 @@ namespace DeviceStub
         }
 
         /// <summary>
-        /// Connects to the program's listen port, says who it is and serves that socket; once it is
-        /// closed or refused, calls again half a second later.
+        /// Connects to the program's listen port, says who it is and its password, and serves that
+        /// socket; once it is closed or refused, calls again half a second later.
         /// </summary>
         private static void CallIn(TalmetraDevice device, int port)
         {
@@ -89,7 +89,7 @@ namespace DeviceStub
                     using (var client = new TcpClient())
                     {
                         client.Connect(IPAddress.Loopback, port);
-                        byte[] hello = Encoding.ASCII.GetBytes("{\"serialNumber\":\"" + device.SerialNumber + "\"}");
+                        byte[] hello = Encoding.ASCII.GetBytes("{\"serialNumber\":\"" + device.SerialNumber + "\",\"password\":\"" + device.Password + "\"}");
                         client.GetStream().Write(hello, 0, hello.Length);
                         Session(client.GetStream(), device, true);
                     }

@@ -60,6 +60,11 @@ namespace DeviceStub
             get { return _info.serialNumber; }
         }
 
+        public string Password
+        {
+            get { lock (this) { return (string)((Dictionary<string, object>)_settings["security"])["password"]; } }
+        }
+
         public int Handle(List<byte> buffer, bool network, out byte[] reply)
         {
             reply = null;
