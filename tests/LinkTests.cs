@@ -1,5 +1,9 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using LORBETIA.Communication;
 using LORBETIA.Protocol;
 using TALMETRA.Communication;
@@ -90,6 +94,38 @@ namespace LORBETIA.Tests
             finally
             {
                 link.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TalmetraReplyIsReadWholeWhenItComesInPieces()
+        {
+            string json = "{\"dates\":[" + string.Join(",", Enumerable.Range(0, 200).Select(day => "\"" + new DateTime(2026, 1, 1).AddDays(day).ToString("yyyy-MM-dd") + "\"")) + "]}";
+            byte[] reply = TalmetraPackageTests.Reply(json);
+            var device = new TcpListener(IPAddress.Loopback, 0);
+            device.Start();
+            Task.Run(() =>
+            {
+                using (Socket peer = device.AcceptSocket())
+                {
+                    peer.Receive(new byte[2048]);
+                    peer.Send(reply, 0, 100, SocketFlags.None);
+                    Thread.Sleep(1500);
+                    peer.Send(reply, 100, reply.Length - 100, SocketFlags.None);
+                }
+            });
+            var link = new TALMETRA.Communication.TcpAccessLayer(IPAddress.Loopback, ((IPEndPoint)device.LocalEndpoint).Port);
+            try
+            {
+                Assert.True(link.Connect());
+                var package = new ConfigurationPackage();
+                package.SetLogQueryDatesDataFromBytes(link.SendRequest(package.GetLogQueryDatesCommandBytes(1, "admin", "device")), 1);
+                Assert.Equal(200, package._DeviceLogQueryDates[0].dates.Length);
+            }
+            finally
+            {
+                link.Disconnect();
+                device.Stop();
             }
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Net;
 using System.Net.Sockets;
@@ -44,10 +46,7 @@ namespace TALMETRA.Communication
                 if (_tcpSocket == null || !_tcpSocket.Connected)
                 {
                     _tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                    // Mono halves the size it asks Linux for, and Linux keeps part of it for its
-                    // own bookkeeping, so a 2048-byte buffer let only about 400 bytes of a reply in
-                    // before the one Receive. Receive still reads at most 2048 bytes.
-                    _tcpSocket.ReceiveBufferSize = 4096;
+                    _tcpSocket.ReceiveBufferSize = 2048;
                     _tcpSocket.SendBufferSize = 2048;
                     _tcpSocket.ReceiveTimeout = _socketSendReceiveTimeout; // 5 seconds receive
                     _tcpSocket.SendTimeout = _socketSendReceiveTimeout;
@@ -167,13 +166,29 @@ namespace TALMETRA.Communication
                     if (IsConnected())
                     {
                         byte[] buffer = new byte[2048];
+                        List<byte> replyBytes = new List<byte>();
+                        string reply;
+                        int headerEnd;
+                        string contentLength;
 
-                        int noOfBytes = _tcpSocket.Receive(buffer);
+                        // A reply may come in several pieces: read on until its header and the
+                        // Content-Length characters of its body are in.
+                        do
+                        {
+                            int noOfBytes = _tcpSocket.Receive(buffer);
+                            if (noOfBytes == 0)
+                            {
+                                throw new OperationCanceledException("MSG_ERR_ConnectionLost");
+                            }
+                            replyBytes.AddRange(buffer.Take(noOfBytes));
 
-                        byte[] replyBytes = new byte[noOfBytes];
-                        Buffer.BlockCopy(buffer, 0, replyBytes, 0, noOfBytes);
+                            reply = Encoding.UTF8.GetString(replyBytes.ToArray());
+                            headerEnd = reply.IndexOf("\r\n\r\n");
+                            contentLength = headerEnd < 0 ? null : reply.Substring(0, headerEnd).Split(new[] { "\r\n" }, StringSplitOptions.None)
+                                .FirstOrDefault(line => line.StartsWith(HTTPHeader.CONTENT_LENGTH + ":"));
+                        } while (headerEnd < 0 || (contentLength != null && reply.Length - headerEnd - 4 < int.Parse(contentLength.Substring(HTTPHeader.CONTENT_LENGTH.Length + 1))));
 
-                        return replyBytes;
+                        return replyBytes.ToArray();
                     }
                     else
                     {
