@@ -45,6 +45,12 @@ namespace TALMETRA.Communication
             {
                 if (_tcpSocket == null || !_tcpSocket.Connected)
                 {
+                    // A socket whose peer dropped or whose connect failed is closed before a new
+                    // one takes its place.
+                    if (_tcpSocket != null)
+                    {
+                        _tcpSocket.Close();
+                    }
                     _tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     _tcpSocket.ReceiveBufferSize = 2048;
                     _tcpSocket.SendBufferSize = 2048;
@@ -140,11 +146,15 @@ namespace TALMETRA.Communication
                 if (_tcpSocket != null && _tcpSocket.Connected)
                 {
                     _tcpSocket.Shutdown(SocketShutdown.Both);
-                    _tcpSocket.Close();
                 }
             }
             catch (Exception)
             {
+            }
+            // Closed whether or not the peer is still there.
+            if (_tcpSocket != null)
+            {
+                _tcpSocket.Close();
             }
             _tcpSocket = null;
             return true;
