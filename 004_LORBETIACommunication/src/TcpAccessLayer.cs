@@ -32,6 +32,12 @@ namespace LORBETIA.Communication
                 // detected here until a send or receive fails.
                 if (_tcpSocket == null || !_tcpSocket.Connected)
                 {
+                    // A socket whose peer dropped or whose connect failed is closed before a new
+                    // one takes its place.
+                    if (_tcpSocket != null)
+                    {
+                        _tcpSocket.Close();
+                    }
                     // InterNetwork only, so an IPv6 remote address will fail to connect.
                     _tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     _tcpSocket.ReceiveBufferSize = 512;
@@ -56,14 +62,16 @@ namespace LORBETIA.Communication
                 if (_tcpSocket != null && _tcpSocket.Connected)
                 {
                     _tcpSocket.Shutdown(SocketShutdown.Both);
-                    _tcpSocket.Close();
                 }
             }
             catch (Exception)
             {
-                // Just to catch the case where the socket cannot be closed.
-                // In that case, the Dispose eventually will address last close
-                // attempt.
+                // Just to catch the case where the socket cannot be shut down; it is closed below
+                // all the same, connected or not.
+            }
+            if (_tcpSocket != null)
+            {
+                _tcpSocket.Close();
             }
             return _tcpSocket == null || !_tcpSocket.Connected;
         }
