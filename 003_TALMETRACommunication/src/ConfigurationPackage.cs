@@ -1088,6 +1088,7 @@ namespace TALMETRA.Communication
                            HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
                            HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                            HTTPHeader.ACCEPT + ": */*\r\n" +
+                           HTTPHeader.CONTENT_LENGTH + ": " + _command.Length + "\r\n" +
                            "\r\n" +
                            _command;
 

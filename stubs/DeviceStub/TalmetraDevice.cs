@@ -79,13 +79,11 @@ namespace DeviceStub
             var headers = lines.Skip(1).Select(line => line.Split(new[] { ": " }, 2, StringSplitOptions.None))
                 .Where(pair => pair.Length == 2).ToDictionary(pair => pair[0], pair => pair[1]);
 
-            // The network save-config request carries no Content-Length: its body ends where its
-            // JSON object closes.
+            // A body is as long as its Content-Length says; without one there is none.
             int start = end + 4;
             string contentLength;
-            int length = headers.TryGetValue(HTTPHeader.CONTENT_LENGTH, out contentLength) ? int.Parse(contentLength)
-                : start < text.Length && text[start] == '{' ? ObjectLength(text, start) : 0;
-            if (length < 0 || text.Length < start + length)
+            int length = headers.TryGetValue(HTTPHeader.CONTENT_LENGTH, out contentLength) ? int.Parse(contentLength) : 0;
+            if (text.Length < start + length)
             {
                 return 0;
             }
@@ -127,7 +125,7 @@ namespace DeviceStub
                 return Ok(_json.Serialize(_info));
             }
 
-            if (path == "/command" && method == HTTPHeader.METHOD_POST && _json.Deserialize<Command>(body).command == "save-config")
+            if (path == "/command" && method == HTTPHeader.METHOD_POST && body != "" && _json.Deserialize<Command>(body).command == "save-config")
             {
                 return Ok("");
             }
@@ -230,37 +228,6 @@ namespace DeviceStub
                     into[pair.Key] = pair.Value;
                 }
             }
-        }
-
-        /// <summary>
-        /// The length of the JSON object that starts at start, or -1 while it is not complete.
-        /// </summary>
-        private static int ObjectLength(string text, int start)
-        {
-            int depth = 0;
-            bool quoted = false;
-            for (int i = start; i < text.Length; i++)
-            {
-                char c = text[i];
-                if (quoted)
-                {
-                    quoted = c != '"' || text[i - 1] == '\\';
-                }
-                else if (c == '"')
-                {
-                    quoted = true;
-                }
-                else if (c == '{' || c == '}')
-                {
-                    depth += c == '{' ? 1 : -1;
-                    if (depth == 0)
-                    {
-                        return i - start + 1;
-                    }
-                }
-            }
-
-            return -1;
         }
 
         private static string Ok(string json)
