@@ -233,9 +233,9 @@ namespace TALMETRA.Communication
                     if (_header[0].Equals(ConfigurationPackage.HTTP_STATUS_OK))
                     {
                         // The body length is checked only by looking for its decimal digits inside
-                        // the third header line. For example, a 57-character body passes when that
-                        // line contains "57".
-                        if (_header[2].Contains(_split[1].Length.ToString()))
+                        // the last header line, the third or, with two, the second. For example, a
+                        // 57-character body passes when that line contains "57".
+                        if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
                             // The body is deserialized twice, so the stored and editable copies
                             // are separate objects. HasAnyChanges compares the two, and editing
@@ -245,7 +245,7 @@ namespace TALMETRA.Communication
                         }
                         else
                         {
-                            throw new ArgumentException("Response Data Length Error! 14 - " + _header[2] + " - " + _split.Length.ToString());
+                            throw new ArgumentException("Response Data Length Error! 14 - " + _header[_header.Length - 1] + " - " + _split.Length.ToString());
                         }
                     }
                     else
@@ -508,7 +508,7 @@ namespace TALMETRA.Communication
                 {
                     if (_header[0].Equals(ConfigurationPackage.HTTP_STATUS_OK))
                     {
-                        if (_header[2].Contains(_split[1].Length.ToString()))
+                        if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
                             _DeviceLogInfo = (LogGeneralData)new JavaScriptSerializer().Deserialize<LogGeneralData>(_split[1]);
                             _NewDeviceLogInfo = (LogGeneralData)new JavaScriptSerializer().Deserialize<LogGeneralData>(_split[1]);
@@ -529,7 +529,7 @@ namespace TALMETRA.Communication
                         }
                         else
                         {
-                            throw new ArgumentException("Response Data Length Error! 33 - " + _header[2] + " - " + _split.Length.ToString());
+                            throw new ArgumentException("Response Data Length Error! 33 - " + _header[_header.Length - 1] + " - " + _split.Length.ToString());
                         }
                     }
                     else
@@ -695,7 +695,7 @@ namespace TALMETRA.Communication
                 {
                     if (_header[0].Equals(ConfigurationPackage.HTTP_STATUS_OK))
                     {
-                        if (_header[2].Contains(_split[1].Length.ToString()))
+                        if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
                             // queryNr is 1-based here, so query 1 lands in index 0.
                             _DeviceLogQueryInfo[queryNr- 1] = (LogQueryData)new JavaScriptSerializer().Deserialize<LogQueryData>(_split[1]);
@@ -716,7 +716,7 @@ namespace TALMETRA.Communication
                         }
                         else
                         {
-                            throw new ArgumentException("Response Data Length Error! " + (100 + queryNr * 10 + 1).ToString() + " - " + _header[2] + " - " + _split.Length.ToString());
+                            throw new ArgumentException("Response Data Length Error! " + (100 + queryNr * 10 + 1).ToString() + " - " + _header[_header.Length - 1] + " - " + _split.Length.ToString());
                         }
                     }
                     else
@@ -865,13 +865,13 @@ namespace TALMETRA.Communication
                 {
                     if (_header[0].Equals(ConfigurationPackage.HTTP_STATUS_OK))
                     {
-                        if (_header[2].Contains(_split[1].Length.ToString()))
+                        if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
                             _DeviceLogQueryDates[queryNr - 1] = (LogDates)new JavaScriptSerializer().Deserialize<LogDates>(_split[1]);
                         }
                         else
                         {
-                            throw new ArgumentException("Response Data Length Error! " + (100 + queryNr * 10 + 7).ToString() + " - " + _header[2] + " - " + _split.Length.ToString());
+                            throw new ArgumentException("Response Data Length Error! " + (100 + queryNr * 10 + 7).ToString() + " - " + _header[_header.Length - 1] + " - " + _split.Length.ToString());
                         }
                     }
                     else
@@ -944,13 +944,13 @@ namespace TALMETRA.Communication
                 {
                     if (_header[0].Equals(ConfigurationPackage.HTTP_STATUS_OK))
                     {
-                        if (_header[2].Contains(_split[1].Length.ToString()))
+                        if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
                             _DeviceLogDateInfo = (LogDateInfo)new JavaScriptSerializer().Deserialize<LogDateInfo>(_split[1]);
                         }
                         else
                         {
-                            throw new ArgumentException("Response Data Length Error! 43 - " + _header[2] + " - " + _split.Length.ToString());
+                            throw new ArgumentException("Response Data Length Error! 43 - " + _header[_header.Length - 1] + " - " + _split.Length.ToString());
                         }
                     }
                     else
@@ -1024,13 +1024,13 @@ namespace TALMETRA.Communication
                 {
                     if (_header[0].Equals(ConfigurationPackage.HTTP_STATUS_OK))
                     {
-                        if (_header[2].Contains(_split[1].Length.ToString()))
+                        if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
                             _DeviceLogQueryRecordStr[recordNr - 1] = _split[1];
                         }
                         else
                         {
-                            throw new ArgumentException("Response Data Length Error! " + (recordNr * 10 + 3).ToString() + " - " + _header[2] + " - " + _split.Length.ToString());
+                            throw new ArgumentException("Response Data Length Error! " + (recordNr * 10 + 3).ToString() + " - " + _header[_header.Length - 1] + " - " + _split.Length.ToString());
                         }
                     }
                     else
