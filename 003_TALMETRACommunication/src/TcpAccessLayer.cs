@@ -47,10 +47,7 @@ namespace TALMETRA.Communication
                 {
                     // A socket whose peer dropped or whose connect failed is closed before a new
                     // one takes its place.
-                    if (_tcpSocket != null)
-                    {
-                        _tcpSocket.Close();
-                    }
+                    Disconnect();
                     _tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     _tcpSocket.ReceiveBufferSize = 2048;
                     _tcpSocket.SendBufferSize = 2048;

@@ -34,10 +34,7 @@ namespace LORBETIA.Communication
                 {
                     // A socket whose peer dropped or whose connect failed is closed before a new
                     // one takes its place.
-                    if (_tcpSocket != null)
-                    {
-                        _tcpSocket.Close();
-                    }
+                    Disconnect();
                     // InterNetwork only, so an IPv6 remote address will fail to connect.
                     _tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     _tcpSocket.ReceiveBufferSize = 512;
