@@ -70,16 +70,16 @@ namespace LORBETIA.Protocol
 
         public string GetServerModeAllowedIp1()
         {
-            return string.Format("{0}.{1}.{2}.{3}", Convert.ToInt32(this._ServerModeAllowedIp1[3]), Convert.ToInt32(this._ServerModeAllowedIp1[2]), Convert.ToInt32(this._ServerModeAllowedIp1[1]), Convert.ToInt32(this._ServerModeAllowedIp1[0]));
+            return string.Format("{0}.{1}.{2}.{3}", this._ServerModeAllowedIp1[3], this._ServerModeAllowedIp1[2], this._ServerModeAllowedIp1[1], this._ServerModeAllowedIp1[0]);
         }
 
         public string GetServerModeAllowedIp2()
         {
-            return string.Format("{0}.{1}.{2}.{3}", Convert.ToInt32(this._ServerModeAllowedIp2[3]), Convert.ToInt32(this._ServerModeAllowedIp2[2]), Convert.ToInt32(this._ServerModeAllowedIp2[1]), Convert.ToInt32(this._ServerModeAllowedIp2[0]));
+            return string.Format("{0}.{1}.{2}.{3}", this._ServerModeAllowedIp2[3], this._ServerModeAllowedIp2[2], this._ServerModeAllowedIp2[1], this._ServerModeAllowedIp2[0]);
         }
         public string GetServerModeAllowedIp3()
         {
-            return string.Format("{0}.{1}.{2}.{3}", Convert.ToInt32(this._ServerModeAllowedIp3[3]), Convert.ToInt32(this._ServerModeAllowedIp3[2]), Convert.ToInt32(this._ServerModeAllowedIp3[1]), Convert.ToInt32(this._ServerModeAllowedIp3[0]));
+            return string.Format("{0}.{1}.{2}.{3}", this._ServerModeAllowedIp3[3], this._ServerModeAllowedIp3[2], this._ServerModeAllowedIp3[1], this._ServerModeAllowedIp3[0]);
         }
 
         public void SetPort(int newPort)
@@ -357,7 +357,7 @@ namespace LORBETIA.Protocol
 
                 Bytes[3] = Convert.ToByte(IpBytes[3]);
 
-                return Bytes.ToArray();
+                return Bytes;
             }
             else
             {

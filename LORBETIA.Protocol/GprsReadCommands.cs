@@ -201,7 +201,7 @@ namespace LORBETIA.Protocol
                 int __PaddingCount = length - __bytesValue.Length;
                 while (__PaddingCount-- > 0)
                 {
-                    __packageBytes.Add((byte)0x00);
+                    __packageBytes.Add(0x00);
                 }
             }
             return __packageBytes.ToArray();

@@ -125,7 +125,7 @@ namespace LORBETIA.Protocol
 
         public string GetGprsIp()
         {
-            return string.Format("{0}.{1}.{2}.{3}", Convert.ToInt32(this._GprsIp[3]), Convert.ToInt32(this._GprsIp[2]), Convert.ToInt32(this._GprsIp[1]), Convert.ToInt32(this._GprsIp[0]));
+            return string.Format("{0}.{1}.{2}.{3}", this._GprsIp[3], this._GprsIp[2], this._GprsIp[1], this._GprsIp[0]);
         }
 
         public GsmInformationPackage()

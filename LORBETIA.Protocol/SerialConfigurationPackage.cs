@@ -80,10 +80,10 @@ namespace LORBETIA.Protocol
             : base()
         {
             _BaudRate = 0;
-            _Parity = Convert.ToByte(0);
-            _StopBit = Convert.ToByte(0);
-            _TxEnable = Convert.ToByte(0);
-            _RxEnable = Convert.ToByte(0);
+            _Parity = 0;
+            _StopBit = 0;
+            _TxEnable = 0;
+            _RxEnable = 0;
 
             _NewBaudRate = _BaudRate;
             _NewParity = _Parity;

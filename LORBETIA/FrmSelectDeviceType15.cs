@@ -24,7 +24,7 @@ namespace LORBETIA
             panel.Controls.Add(DeviceButton("LORBETIA", () => new FrmLorbetiaApp()));
             panel.Controls.Add(DeviceButton("TALMETRA", () => new FrmTalmetraApp()));
             _Language = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-            _Language.Items.AddRange(LanguageHelper.GetLanguages().Select(language => (object)language.GetLanguageCode()).ToArray());
+            _Language.Items.AddRange(LanguageHelper.GetLanguages().Select(language => language.GetLanguageCode()).ToArray());
             _Language.SelectedItem = Program.AppActiveLanguage.GetLanguageCode();
             _Language.SelectedIndexChanged += (sender, e) => { Program.SetLanguage((string)_Language.SelectedItem); ShowTitle(); };
             panel.Controls.Add(_Language);

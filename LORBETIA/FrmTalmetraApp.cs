@@ -98,7 +98,7 @@ namespace LORBETIA
             var log = NewTable();
             _LogSettings = AddRow(log, "LBL_LogSettings", new PropertyGrid { Width = 300, Height = 200, ToolbarVisible = false, HelpVisible = false });
             _Query = AddRow(log, "LBL_Query", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
-            _Query.Items.AddRange(Enumerable.Range(1, 10).Select(queryNr => (object)("q" + queryNr)).ToArray());
+            _Query.Items.AddRange(Enumerable.Range(1, 10).Select(queryNr => "q" + queryNr).ToArray());
             _QuerySettings = AddRow(log, "LBL_QuerySettings", new PropertyGrid { Width = 300, Height = 200, ToolbarVisible = false, HelpVisible = false });
             _ReadDates = AddRow(log, "LBL_LogDate", NewButton("BTN_ReadDates", ReadLogDates));
             _LogDate = AddRow(log, "", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 });

@@ -240,8 +240,8 @@ namespace TALMETRA.Communication
                             // The body is deserialized twice, so the stored and editable copies
                             // are separate objects. HasAnyChanges compares the two, and editing
                             // one must not alter the other.
-                            _DeviceData = (AllConfigurationData)new JavaScriptSerializer().Deserialize<AllConfigurationData>(_split[1]);
-                            _NewDeviceData = (AllConfigurationData)new JavaScriptSerializer().Deserialize<AllConfigurationData>(_split[1]);
+                            _DeviceData = new JavaScriptSerializer().Deserialize<AllConfigurationData>(_split[1]);
+                            _NewDeviceData = new JavaScriptSerializer().Deserialize<AllConfigurationData>(_split[1]);
                         }
                         else
                         {
@@ -432,7 +432,7 @@ namespace TALMETRA.Communication
                     {
                         if (_header[2].Contains(_split[1].Length.ToString()))
                         {
-                            _DeviceInfo = (AllInfoData)new JavaScriptSerializer().Deserialize<AllInfoData>(_split[1]);
+                            _DeviceInfo = new JavaScriptSerializer().Deserialize<AllInfoData>(_split[1]);
                         }
                         else
                         {
@@ -510,8 +510,8 @@ namespace TALMETRA.Communication
                     {
                         if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
-                            _DeviceLogInfo = (LogGeneralData)new JavaScriptSerializer().Deserialize<LogGeneralData>(_split[1]);
-                            _NewDeviceLogInfo = (LogGeneralData)new JavaScriptSerializer().Deserialize<LogGeneralData>(_split[1]);
+                            _DeviceLogInfo = new JavaScriptSerializer().Deserialize<LogGeneralData>(_split[1]);
+                            _NewDeviceLogInfo = new JavaScriptSerializer().Deserialize<LogGeneralData>(_split[1]);
 
                             // The device sends no active flag. Logging counts as active when
                             // serialTimeout is at least 1000 and inactive otherwise, and both
@@ -698,8 +698,8 @@ namespace TALMETRA.Communication
                         if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
                             // queryNr is 1-based here, so query 1 lands in index 0.
-                            _DeviceLogQueryInfo[queryNr- 1] = (LogQueryData)new JavaScriptSerializer().Deserialize<LogQueryData>(_split[1]);
-                            _NewDeviceLogQueryInfo[queryNr - 1] = (LogQueryData)new JavaScriptSerializer().Deserialize<LogQueryData>(_split[1]);
+                            _DeviceLogQueryInfo[queryNr- 1] = new JavaScriptSerializer().Deserialize<LogQueryData>(_split[1]);
+                            _NewDeviceLogQueryInfo[queryNr - 1] = new JavaScriptSerializer().Deserialize<LogQueryData>(_split[1]);
 
                             // As with the general log, active is derived: a query with a slave
                             // address above zero is considered active.
@@ -867,7 +867,7 @@ namespace TALMETRA.Communication
                     {
                         if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
-                            _DeviceLogQueryDates[queryNr - 1] = (LogDates)new JavaScriptSerializer().Deserialize<LogDates>(_split[1]);
+                            _DeviceLogQueryDates[queryNr - 1] = new JavaScriptSerializer().Deserialize<LogDates>(_split[1]);
                         }
                         else
                         {
@@ -946,7 +946,7 @@ namespace TALMETRA.Communication
                     {
                         if (_header[_header.Length - 1].Contains(_split[1].Length.ToString()))
                         {
-                            _DeviceLogDateInfo = (LogDateInfo)new JavaScriptSerializer().Deserialize<LogDateInfo>(_split[1]);
+                            _DeviceLogDateInfo = new JavaScriptSerializer().Deserialize<LogDateInfo>(_split[1]);
                         }
                         else
                         {
