@@ -93,7 +93,7 @@ namespace LORBETIA.Communication
                         // Zero bytes waiting gives an empty array, not an error.
                         int bytes = _serialPort.BytesToRead;
                         byte[] resp = new byte[bytes];
-                        int read = _serialPort.Read(resp, 0, bytes);
+                        _serialPort.Read(resp, 0, bytes);
                         Log(ByteArrayToString(resp), true);
                         return resp;
                     }

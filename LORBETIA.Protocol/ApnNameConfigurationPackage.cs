@@ -46,11 +46,7 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            byte[] ApnNameBytes = new byte[32];
-
-            Buffer.BlockCopy(packageBytes, 8, ApnNameBytes, 0, 32);
-
-            this._ApnName = Encoding.ASCII.GetString(ApnNameBytes);
+            this._ApnName = Encoding.ASCII.GetString(packageBytes, 8, 32);
 
             // The field is zero-padded, so the text ends at the first NUL; with no NUL all 32
             // characters are kept.

@@ -46,11 +46,7 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            byte[] ApnUserNameBytes = new byte[32];
-
-            Buffer.BlockCopy(packageBytes, 8, ApnUserNameBytes, 0, 32);
-
-            this._ApnUserName = Encoding.ASCII.GetString(ApnUserNameBytes);
+            this._ApnUserName = Encoding.ASCII.GetString(packageBytes, 8, 32);
 
             // The field is zero-padded, so the text ends at the first NUL; with no NUL all 32
             // characters are kept.

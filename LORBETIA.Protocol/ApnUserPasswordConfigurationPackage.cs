@@ -44,11 +44,7 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            byte[] ApnUserPasswordBytes = new byte[32];
-
-            Buffer.BlockCopy(packageBytes, 8, ApnUserPasswordBytes, 0, 32);
-
-            this._ApnUserPassword = Encoding.ASCII.GetString(ApnUserPasswordBytes);
+            this._ApnUserPassword = Encoding.ASCII.GetString(packageBytes, 8, 32);
 
             // The field is zero-padded, so the text ends at the first NUL; with no NUL all 32
             // characters are kept.

@@ -198,49 +198,21 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            byte[] PortBytes = new byte[4];
-
-            Buffer.BlockCopy(packageBytes, 8, PortBytes, 0, 4);
-
             // BitConverter uses the machine's byte order, little-endian on the usual .NET
             // platforms.
-            this._Port = BitConverter.ToInt32(PortBytes, 0);
+            this._Port = BitConverter.ToInt32(packageBytes, 8);
 
-            byte[] RequestTimeoutBytes = new byte[4];
+            this._RequestTimeout = BitConverter.ToInt32(packageBytes, 12);
 
-            Buffer.BlockCopy(packageBytes, 12, RequestTimeoutBytes, 0, 4);
+            this._ResponseTimeout = BitConverter.ToInt32(packageBytes, 16);
 
-            this._RequestTimeout = BitConverter.ToInt32(RequestTimeoutBytes, 0);
+            this._RequestType = BitConverter.ToUInt32(packageBytes, 20);
 
-            byte[] ResponseTimeoutBytes = new byte[4];
+            this._ResponseType = BitConverter.ToUInt32(packageBytes, 24);
 
-            Buffer.BlockCopy(packageBytes, 16, ResponseTimeoutBytes, 0, 4);
+            this._Mode = BitConverter.ToUInt32(packageBytes, 28);
 
-            this._ResponseTimeout = BitConverter.ToInt32(ResponseTimeoutBytes, 0);
-
-            byte[] RequestTypeBytes = new byte[4];
-
-            Buffer.BlockCopy(packageBytes, 20, RequestTypeBytes, 0, 4);
-
-            this._RequestType = BitConverter.ToUInt32(RequestTypeBytes, 0);
-
-            byte[] ResponseTypeBytes = new byte[4];
-
-            Buffer.BlockCopy(packageBytes, 24, ResponseTypeBytes, 0, 4);
-
-            this._ResponseType = BitConverter.ToUInt32(ResponseTypeBytes, 0);
-
-            byte[] ModeBytes = new byte[4];
-
-            Buffer.BlockCopy(packageBytes, 28, ModeBytes, 0, 4);
-
-            this._Mode = BitConverter.ToUInt32(ModeBytes, 0);
-
-            byte[] ServerModeIpRestrictionBytes = new byte[4];
-
-            Buffer.BlockCopy(packageBytes, 32, ServerModeIpRestrictionBytes, 0, 4);
-
-            this._ServerModeIpRestriction = BitConverter.ToUInt32(ServerModeIpRestrictionBytes, 0);
+            this._ServerModeIpRestriction = BitConverter.ToUInt32(packageBytes, 32);
 
             // Copied into the existing arrays, so any pending array still shared with them changes
             // too.

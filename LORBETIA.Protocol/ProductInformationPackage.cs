@@ -76,10 +76,7 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            var __bytes = new byte[12];
-
-            Buffer.BlockCopy(packageBytes, 8, __bytes, 0, 12);
-            _CompanyName = Encoding.ASCII.GetString(__bytes);
+            _CompanyName = Encoding.ASCII.GetString(packageBytes, 8, 12);
             // The value is cut at the first zero byte, so a padded "ABC\0\0..." becomes "ABC". A
             // block with no zero byte keeps all 12 characters.
             if (_CompanyName.IndexOf("\0") > -1)
@@ -87,25 +84,19 @@ namespace LORBETIA.Protocol
                 _CompanyName = _CompanyName.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
             }
 
-            __bytes = new byte[12];
-            Buffer.BlockCopy(packageBytes, 20, __bytes, 0, 12);
-            _DeviceName = Encoding.ASCII.GetString(__bytes);
+            _DeviceName = Encoding.ASCII.GetString(packageBytes, 20, 12);
             if (_DeviceName.IndexOf("\0") > -1)
             {
                 _DeviceName = _DeviceName.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
             }
 
-            __bytes = new byte[12];
-            Buffer.BlockCopy(packageBytes, 32, __bytes, 0, 12);
-            _SerialNumber = Encoding.ASCII.GetString(__bytes);
+            _SerialNumber = Encoding.ASCII.GetString(packageBytes, 32, 12);
             if (_SerialNumber.IndexOf("\0") > -1)
             {
                 _SerialNumber = _SerialNumber.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
             }
 
-            __bytes = new byte[12];
-            Buffer.BlockCopy(packageBytes, 44, __bytes, 0, 12);
-            _OrderNumber = Encoding.ASCII.GetString(__bytes);
+            _OrderNumber = Encoding.ASCII.GetString(packageBytes, 44, 12);
             if (_OrderNumber.IndexOf("\0") > -1)
             {
                 _OrderNumber = _OrderNumber.Split(new string[] { "\0" }, StringSplitOptions.None)[0];

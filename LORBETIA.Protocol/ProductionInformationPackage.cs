@@ -84,34 +84,25 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            var __bytes = new byte[12];
-
-            Buffer.BlockCopy(packageBytes, 8, __bytes, 0, __bytes.Length);
-            _FirmwareVersion = Encoding.ASCII.GetString(__bytes);
+            _FirmwareVersion = Encoding.ASCII.GetString(packageBytes, 8, 12);
             if (_FirmwareVersion.IndexOf("\0") > -1)
             {
                 _FirmwareVersion = _FirmwareVersion.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
             }
 
-            __bytes = new byte[12];
-            Buffer.BlockCopy(packageBytes, 20, __bytes, 0, __bytes.Length);
-            _PcbVersion = Encoding.ASCII.GetString(__bytes);
+            _PcbVersion = Encoding.ASCII.GetString(packageBytes, 20, 12);
             if (_PcbVersion.IndexOf("\0") > -1)
             {
                 _PcbVersion = _PcbVersion.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
             }
 
-            __bytes = new byte[12];
-            Buffer.BlockCopy(packageBytes, 32, __bytes, 0, __bytes.Length);
-            _BuildDate = Encoding.ASCII.GetString(__bytes);
+            _BuildDate = Encoding.ASCII.GetString(packageBytes, 32, 12);
             if (_BuildDate.IndexOf("\0") > -1)
             {
                 _BuildDate = _BuildDate.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
             }
 
-            __bytes = new byte[12];
-            Buffer.BlockCopy(packageBytes, 44, __bytes, 0, __bytes.Length);
-            _BuildTime = Encoding.ASCII.GetString(__bytes);
+            _BuildTime = Encoding.ASCII.GetString(packageBytes, 44, 12);
             if (_BuildTime.IndexOf("\0") > -1)
             {
                 _BuildTime = _BuildTime.Split(new string[] { "\0" }, StringSplitOptions.None)[0];

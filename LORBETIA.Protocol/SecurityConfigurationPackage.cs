@@ -58,12 +58,8 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            var __passwordBytes = new byte[8];
-            Buffer.BlockCopy(packageBytes, 8, __passwordBytes, 0, 8);
-            string __password = Encoding.ASCII.GetString(__passwordBytes);
-
             // Trim does not remove zero bytes, so the split below still has to cut the padding.
-            _Password = __password.Trim();
+            _Password = Encoding.ASCII.GetString(packageBytes, 8, 8).Trim();
             if (_Password.IndexOf("\0") > -1)
             {
                 _Password = _Password.Split(new string[] { "\0" }, StringSplitOptions.None)[0];
@@ -76,8 +72,7 @@ namespace LORBETIA.Protocol
         {
             // GetDataBytes comes from the base class. It pads the new password with zeros to 8
             // bytes.
-            var __bytes = GetDataBytes(_NewPassword, 8);
-            return __bytes;
+            return GetDataBytes(_NewPassword, 8);
         }
 
         public override bool HasAnyChanges()

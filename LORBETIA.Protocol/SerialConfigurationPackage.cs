@@ -103,30 +103,14 @@ namespace LORBETIA.Protocol
                 throw new ArgumentNullException("Package data is corrupted!");
             }
 
-            var __nBytes = new byte[4];
-            var __bytes = new byte[1];
-
-            Buffer.BlockCopy(packageBytes,8, __nBytes, 0, 4);
             // BitConverter uses the machine's byte order, which is little-endian on typical .NET
             // Framework hosts, so the baud rate is read in that order. For example, 80 25 00 00
             // gives 9600.
-            _BaudRate = BitConverter.ToInt32(__nBytes, 0);
-
-            __bytes = new byte[1];
-            Buffer.BlockCopy(packageBytes, 12, __bytes, 0, 1);
-            _Parity = __bytes[0];
-
-            __bytes = new byte[1];
-            Buffer.BlockCopy(packageBytes, 13, __bytes, 0, 1);
-            _StopBit = __bytes[0];
-
-            __bytes = new byte[1];
-            Buffer.BlockCopy(packageBytes, 14, __bytes, 0, 1);
-            _TxEnable = __bytes[0];
-
-            __bytes = new byte[1];
-            Buffer.BlockCopy(packageBytes, 15, __bytes, 0, 1);
-            _RxEnable = __bytes[0];
+            _BaudRate = BitConverter.ToInt32(packageBytes, 8);
+            _Parity = packageBytes[12];
+            _StopBit = packageBytes[13];
+            _TxEnable = packageBytes[14];
+            _RxEnable = packageBytes[15];
 
             // Pending values are reset to the device values, so HasAnyChanges is false right after
             // a read.

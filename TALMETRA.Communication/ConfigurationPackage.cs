@@ -47,10 +47,7 @@ namespace TALMETRA.Communication
         /// </summary>
         private string GetPasswordEncoded(string Password)
         {
-            string _authority;
-
-            _authority = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("user:" + Password));
-            return _authority;
+            return System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("user:" + Password));
         }
 
         /// <summary>
