@@ -63,7 +63,7 @@ namespace LORBETIA.Protocol
             return this._Mode;
         }
 
-        public uint GetServerModeIpRestriciton()
+        public uint GetServerModeIpRestriction()
         {
             return this._ServerModeIpRestriction;
         }

@@ -185,7 +185,7 @@ namespace LORBETIA
             _RequestType.Text = _GatewayConfiguration.GetRequestType().ToString();
             _ResponseType.Text = _GatewayConfiguration.GetResponseType().ToString();
             _Mode.Text = _GatewayConfiguration.GetMode().ToString();
-            _IpRestriction.Text = _GatewayConfiguration.GetServerModeIpRestriciton().ToString();
+            _IpRestriction.Text = _GatewayConfiguration.GetServerModeIpRestriction().ToString();
             _AllowedIp1.Text = _GatewayConfiguration.GetServerModeAllowedIp1();
             _AllowedIp2.Text = _GatewayConfiguration.GetServerModeAllowedIp2();
             _AllowedIp3.Text = _GatewayConfiguration.GetServerModeAllowedIp3();

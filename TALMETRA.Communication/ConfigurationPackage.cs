@@ -183,7 +183,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
             return System.Text.Encoding.ASCII.GetBytes(_command);
@@ -193,7 +193,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -347,33 +347,33 @@ namespace TALMETRA.Communication
 
         public byte[] GetWriteConfigurationCommandBytes()
         {
-            string _serialConfigurationData = GetConfigurationData(true);
+            string _configurationData = GetConfigurationData(true);
             string _command;
 
             // Content-Length is the character count of the body. The body is sent as ASCII, so
             // this equals the byte count only for ASCII text.
-            _command = HTTPHeader.METHOD_PUT + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_PUT + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
-                       HTTPHeader.CONTENT_LENGTH + ": " + _serialConfigurationData.Length + "\r\n" +
+                       HTTPHeader.CONTENT_LENGTH + ": " + _configurationData.Length + "\r\n" +
                        "\r\n" +
-                       _serialConfigurationData;
+                       _configurationData;
             return System.Text.Encoding.ASCII.GetBytes(_command);
         }
 
         public byte[] GetWriteConfigurationCommandBytes(string Password, string Host)
         {
-            string _serialConfigurationData = GetConfigurationData(false);
+            string _configurationData = GetConfigurationData(false);
             string _command;
 
-            _command = HTTPHeader.METHOD_PUT + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_PUT + " /" + HTTPHeader.SETTINGS + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" + 
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        HTTPHeader.ACCEPT + ": */*\r\n" +
-                       HTTPHeader.CONTENT_LENGTH + ": " + _serialConfigurationData.Length + "\r\n" +
+                       HTTPHeader.CONTENT_LENGTH + ": " + _configurationData.Length + "\r\n" +
                        "\r\n" +
-                       _serialConfigurationData;
+                       _configurationData;
             return System.Text.Encoding.ASCII.GetBytes(_command);
         }
 
@@ -384,7 +384,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.INFO + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.INFO + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
 
@@ -395,7 +395,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.INFO + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.INFO + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -459,7 +459,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
             return System.Text.Encoding.ASCII.GetBytes(_command);
@@ -469,7 +469,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -561,7 +561,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
             return System.Text.Encoding.ASCII.GetBytes(_command);
@@ -571,7 +571,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -601,7 +601,7 @@ namespace TALMETRA.Communication
             string _logConfigurationData = GetLogConfigurationData();
             string _command;
 
-            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        HTTPHeader.CONTENT_LENGTH + ": " + _logConfigurationData.Length + "\r\n" +
                        "\r\n" +
@@ -614,7 +614,7 @@ namespace TALMETRA.Communication
             string _logConfigurationData = GetLogConfigurationData();
             string _command;
 
-            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -635,7 +635,7 @@ namespace TALMETRA.Communication
 
             // Here queryNr goes into the path unchanged, while delete and write send queryNr + 1.
             // Callers pass 1-based numbers to the reads and 0-based indexes to the others.
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + queryNr + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + queryNr + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
 
@@ -646,7 +646,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + queryNr + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + queryNr + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -743,7 +743,7 @@ namespace TALMETRA.Communication
 
             // Converts the 0-based index to the device's 1-based query number, so index 0 deletes
             // q1.
-            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
 
@@ -754,7 +754,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_DELETE + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -785,7 +785,7 @@ namespace TALMETRA.Communication
             string _logQueryConfigurationData = GetLogQueryConfigurationData(queryNr);
             string _command;
 
-            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        HTTPHeader.CONTENT_LENGTH + ": " + _logQueryConfigurationData.Length + "\r\n" +
                        "\r\n" +
@@ -795,18 +795,18 @@ namespace TALMETRA.Communication
 
         public byte[] GetWriteLogQueryConfigurationCommandBytes(int queryNr, string Password, string Host)
         {
-            string _logConfigurationData = GetLogQueryConfigurationData(queryNr);
+            string _logQueryConfigurationData = GetLogQueryConfigurationData(queryNr);
             string _command;
 
-            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_POST + " /" + HTTPHeader.SETTINGS + "/" + HTTPHeader.LOG + "/q" + (queryNr + 1).ToString() + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        HTTPHeader.ACCEPT + ": */*\r\n" +
-                       HTTPHeader.CONTENT_LENGTH + ": " + _logConfigurationData.Length + "\r\n" +
+                       HTTPHeader.CONTENT_LENGTH + ": " + _logQueryConfigurationData.Length + "\r\n" +
                        "\r\n" +
-                       _logConfigurationData;
+                       _logQueryConfigurationData;
             return System.Text.Encoding.ASCII.GetBytes(_command);
         }
 
@@ -819,7 +819,7 @@ namespace TALMETRA.Communication
 
             // queryNr is used as the 1-based query number in the path and, on reply, stored at
             // index queryNr - 1.
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/" + HTTPHeader.DATES + "/q" + queryNr + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/" + HTTPHeader.DATES + "/q" + queryNr + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
 
@@ -830,7 +830,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/" + HTTPHeader.DATES + "/q" + queryNr + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/" + HTTPHeader.DATES + "/q" + queryNr + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -898,7 +898,7 @@ namespace TALMETRA.Communication
 
             // logDate is inserted into the path as given, so it must not contain spaces or line
             // breaks.
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/stats " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/stats " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
 
@@ -909,7 +909,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/stats " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/stats " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" +
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -974,7 +974,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/r" + recordNr + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/r" + recordNr + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                        "\r\n";
 
@@ -985,7 +985,7 @@ namespace TALMETRA.Communication
         {
             string _command;
 
-            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/r" + recordNr + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _command = HTTPHeader.METHOD_GET + " /" + HTTPHeader.LOG + "/q" + queryNr + "/" + logDate + "/r" + recordNr + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                        HTTPHeader.HOST + ": " + Host + "\r\n" + 
                        HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                        HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +
@@ -1059,7 +1059,7 @@ namespace TALMETRA.Communication
 
             string _sendCommand;
 
-            _sendCommand = HTTPHeader.METHOD_POST + " /" + HTTPHeader.COMMAND + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _sendCommand = HTTPHeader.METHOD_POST + " /" + HTTPHeader.COMMAND + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                            HTTPHeader.CONTENT_TYPE + ": " + HTTPHeader.APPLICATION_JSON + "\r\n" +
                            HTTPHeader.CONTENT_LENGTH + ": " + _command.Length + "\r\n" +
                            "\r\n" +
@@ -1079,7 +1079,7 @@ namespace TALMETRA.Communication
 
             string _sendCommand;
 
-            _sendCommand = HTTPHeader.METHOD_POST + " /" + HTTPHeader.COMMAND + " " + HTTPHeader.HTTP_METHOD + "\r\n" +
+            _sendCommand = HTTPHeader.METHOD_POST + " /" + HTTPHeader.COMMAND + " " + HTTPHeader.HTTP_VERSION + "\r\n" +
                            HTTPHeader.HOST + ": " + Host + "\r\n" +
                            HTTPHeader.AUTHORIZATION + ": " + HTTPHeader.BASIC + " " + GetPasswordEncoded(Password) + "\r\n" +
                            HTTPHeader.USER_AGENT + ": DraverixWeb\r\n" +

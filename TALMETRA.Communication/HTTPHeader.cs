@@ -8,7 +8,7 @@ namespace TALMETRA.Communication {
         public const string METHOD_PUT = "PUT";
         public const string METHOD_POST = "POST";
         public const string METHOD_DELETE = "DELETE";
-        public const string HTTP_METHOD = "HTTP/1.1";
+        public const string HTTP_VERSION = "HTTP/1.1";
 
         public const string SETTINGS = "settings";
         public const string INFO = "info";

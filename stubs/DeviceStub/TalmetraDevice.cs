@@ -238,7 +238,7 @@ namespace DeviceStub
 
         private static string Status(string status)
         {
-            return HTTPHeader.HTTP_METHOD + " " + status + "\r\n" + HTTPHeader.CONTENT_LENGTH + ": 0\r\n\r\n";
+            return HTTPHeader.HTTP_VERSION + " " + status + "\r\n" + HTTPHeader.CONTENT_LENGTH + ": 0\r\n\r\n";
         }
     }
 }
